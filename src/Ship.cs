@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Ship : MonoBehaviour {
+
+    public void Appear() {
+        gameObject.SetActive(true);
+    }
+
+    public void Disappear() {
+        gameObject.SetActive(false);
+    }
+}
