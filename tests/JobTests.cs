@@ -25,6 +25,9 @@ public class JobTests : Scene {
         int width = Tiles().Max(t => t.x) + 1;
         float x = (0.25f - Mathf.Atan2(now.y, now.x) / (2 * Mathf.PI) + 1) % 1 * width;
         Assert.Contains(Goombas(), g => Mathf.Abs(g.p.x - x) < 0.01f);
+        // and stands upright there, its up pointing away from the planet.
+        Vector3 up = Camera.main.transform.rotation * new Vector3(0, 1, 0);
+        Assert.True(Mathf.Abs(up.x * now.y - up.y * now.x) < 0.1f && up.x * now.x + up.y * now.y > 0);
     }
 
     [Fact]
