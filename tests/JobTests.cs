@@ -10,6 +10,8 @@ public class JobTests : Scene {
     public void WorldViewerWalksGoombasAndFollowsTheFirstLiveOne() {
         Standalone(1);
         Assert.NotEmpty(Object.FindObjectsOfType<Tile>());
+        // The core and the five sky shells.
+        Assert.Equal(6, Object.FindObjectsOfType<PlanetMesh>().Count(m => m.GetComponent<MeshFilter>().mesh.triangles.Length > 0));
         Assert.NotEmpty(Tiles());
         var goombas = Goombas();
         Assert.NotEmpty(goombas);
@@ -64,11 +66,21 @@ public class JobTests : Scene {
         Frames(1);
         System.Func<int> items = () => Object.FindObjectsOfType<Transform>().Count(t => t.name == "coin" || t.name == "1-up" || t.name == "goomba");
         int before = items();
-
-        Frames(10, "Fire1");
+        Vector3 rest = block.go.transform.localPosition;
+        float hop = 0;
+        Input.SetAxis("Fire1", 1);
+        for (int i = 0; i < 30; ++i) {
+            Frames(1);
+            Vector3 now = block.go.transform.localPosition;
+            hop = System.Math.Max(hop, Mathf.Abs(now.x - rest.x) + Mathf.Abs(now.y - rest.y));
+        }
 
         Assert.Equal(6, block.type);
         Assert.Equal(before + 1, items());
+        // The block hopped and is back where it was.
+        Assert.True(hop > 0.1f);
+        Vector3 back = block.go.transform.localPosition;
+        Assert.Equal((rest.x, rest.y, rest.z), (back.x, back.y, back.z));
     }
 
     [Fact]
@@ -116,6 +128,7 @@ public class JobTests : Scene {
 
         Frames(60, "Horizontal");
         Assert.Contains("THANK YOU MARIO! BUT OUR PRINCESS IS ON ANOTHER PLANET!", log);
+        Assert.Contains("Sound: Dialogue", log);
         Assert.True(Until(() => log.Contains("OH YEAH... PRESS \"X\" TO USE YOUR SPACESHIP."), 300));
         Frames(1, "Fire2");
         Assert.Contains("Here I'd call the ship.", log);
