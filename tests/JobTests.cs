@@ -174,8 +174,8 @@ public class JobTests : Scene {
         Assert.Empty(Object.FindObjectsOfType<EntityRef>());
         Assert.Equal(0, GameObject.Find("planet").transform.childCount);
 
-        // Kills are counted down on the WorldInfo, so a new one is compared.
-        info = gmw.CreateWorld(new GameObject().transform, 3, 4, GameManagerUniverse.World.Type.Desert);
+        // Kills were counted down on the WorldInfo: loading builds it again from its coordinates.
+        gmw.LoadWorld(new GameObject().transform, info);
         var again = gmw.CreateWorld(new GameObject().transform, 3, 4, GameManagerUniverse.World.Type.Desert);
         Assert.Equal((info.seed, info.worldRadius, info.goombaCount, info.goombaScale, info.goombaTypeNormal, info.goombaNormalDecoration),
             (again.seed, again.worldRadius, again.goombaCount, again.goombaScale, again.goombaTypeNormal, again.goombaNormalDecoration));

@@ -96,6 +96,49 @@ public class RuleTests : Scene {
     }
 
     [Fact]
+    public void StandalonePlayerWhoCanDieFallsToHisDeathAndRespawnsNearby() {
+        Standalone(8, play: true);
+        gmw.StandaloneCanDie = true;
+        Frames(30);
+        var player = Player();
+        int width = Tiles().Max(t => t.x) + 1;
+        int pit = Enumerable.Range(20, width - 21).First(x => Ground(x) < 0 && Ground(x - 1) >= 0);
+        Put(player, new Vector2(pit - 1, Ground(pit - 1) + 1));
+
+        Input.SetAxis("Horizontal", 1);
+        Assert.True(Until(() => player.dead, 120));
+        Input.SetAxis("Horizontal", 0);
+        Frames(99);
+        Assert.True(player.dead);
+        Frames(2);
+        Assert.False(player.dead);
+        Assert.True(player.p.y > 0 && Mathf.Abs(player.p.x - pit) < 10);
+    }
+
+    [Fact]
+    public void MushroomFromAQuestionBlockGivesALife() {
+        Universe(13, 10);
+        Frames(120);
+        var player = Player();
+        foreach (TileIndex block in Tiles().Where(t => t.type == 4).ToList()) {
+            Assert.True(Until(() => !player.dead, 200));
+            Put(player, new Vector2(block.x, block.y - 3));
+            Frames(10, "Fire1");
+            Frames(60);
+            var mushroom = Object.FindObjectsOfType<EntityRef>().Select(r => r.e).FirstOrDefault(e => e.type == GameManagerWorld.EntityType.Mushroom);
+            if (mushroom != null) {
+                int lives = gmu.lives;
+                Put(player, mushroom.p);
+                Frames(2);
+                Assert.Equal(lives + 1, gmu.lives);
+                Assert.True(mushroom.dead);
+                return;
+            }
+        }
+        Assert.Fail("no question block gave a mushroom");
+    }
+
+    [Fact]
     public void ARGBToColorReadsAlphaRedGreenBlue() {
         Color c = UtilityDump.ARGBToColor(0xFFF26FA3);
         Assert.Equal((0xF2 / 255f, 0x6F / 255f, 0xA3 / 255f, 1f), (c.r, c.g, c.b, c.a));

@@ -12,7 +12,8 @@ namespace UnityEngine {
         internal static readonly List<BoxCollider2D> colliders = new List<BoxCollider2D>();
         private static readonly Dictionary<System.Type, MethodInfo[]> messages = new Dictionary<System.Type, MethodInfo[]>();
 
-        // One frame: Start once on each live script before its first Update, then Update on each.
+        // One frame: Start once on each live script before its first Update, then Update on each;
+        // then the frame count goes on.
         public static void Step() {
             MonoBehaviour[] frame = behaviours.ToArray();
             foreach (var b in frame) {
@@ -26,7 +27,6 @@ namespace UnityEngine {
                     Call(b, 1);
                 }
             }
-            Time.time += Time.deltaTime;
             Time.frameCount++;
         }
 
@@ -37,7 +37,6 @@ namespace UnityEngine {
             }
             Forget();
             Input.axes.Clear();
-            Time.time = 0;
             Time.frameCount = 0;
         }
 
@@ -63,7 +62,6 @@ namespace UnityEngine {
     }
 
     public static class Time {
-        public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
 
         public static float deltaTime {

@@ -33,10 +33,6 @@ namespace UnityEngine {
         public void SetFloat(string propertyName, float value) {
             properties[propertyName] = value;
         }
-
-        public Color GetColor(string propertyName) {
-            return (Color)properties[propertyName];
-        }
     }
 
     public class MeshRenderer : Renderer {
