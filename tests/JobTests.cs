@@ -62,7 +62,8 @@ public class JobTests : Scene {
         Standalone(3, play: true);
         Frames(30);
         TileIndex block = Tiles().First(t => t.type == 4);
-        Put(Player(), new Vector2(block.x, block.y - 3));
+        var player = Player();
+        Put(player, new Vector2(block.x, block.y - 3));
         Frames(1);
         System.Func<int> items = () => Object.FindObjectsOfType<Transform>().Count(t => t.name == "coin" || t.name == "1-up" || t.name == "goomba");
         int before = items();
@@ -81,6 +82,9 @@ public class JobTests : Scene {
         Assert.True(hop > 0.1f);
         Vector3 back = block.go.transform.localPosition;
         Assert.Equal((rest.x, rest.y, rest.z), (back.x, back.y, back.z));
+        // The player fell back from under the block, not through it.
+        Assert.True(Until(() => player.onGround, 60));
+        Assert.Equal(block.y - 3, player.p.y);
     }
 
     [Fact]

@@ -20,7 +20,7 @@ namespace UnityEngine {
     }
 
     public static class Physics2D {
-        // Boxes closer than this count as touching, not overlapping.
+        // Overlaps thinner than this count as touching, not overlapping: a contact tolerance.
         private const float Skin = 0.01f;
 
         // Each live collider in the mask, with its centre and half size in world space.
