@@ -1826,7 +1826,8 @@ public partial class GameManagerWorld : MonoBehaviour {
                         e.triggerJump = false;
                         e.jumpImpulse = 0;
                         // The position snaps to just below the hit tile, so the next frame does
-                        // not start inside it. The centroid is the collider's centre, not the feet.
+                        // not start inside it. The centroid is the cast box's centre, so the
+                        // collision offset is taken off to get the feet.
                         nextP = collision.centroid - e.collisionOffset + new Vector2(0, -0.1f);
                         if(e == player && enteringShip) {
                             GetBackInShip();
