@@ -1237,6 +1237,11 @@ public partial class GameManagerWorld : MonoBehaviour {
     private void SpawnEntities() {
         int numSpawnedGoombas = 0;
         foreach (var g in world.goombas) {
+            // Spawning from generator positions stops once the count is reached. The loop below
+            // tops up only when there were fewer positions than the count.
+            if(numSpawnedGoombas >= worldInfo.goombaCount) {
+                break;
+            }
             Vector2 v = g;
             EntityType type;
             // Each goomba has an 80% chance of the normal type and a 20% chance of the rare type.
@@ -1248,12 +1253,6 @@ public partial class GameManagerWorld : MonoBehaviour {
             v.y = world.height - 1 - v.y;
             SpawnGoomba(v, type);
             ++numSpawnedGoombas;
-
-            // Spawning from generator positions stops once the count is passed. The loop below
-            // tops up only when there were fewer positions than the count.
-            if(numSpawnedGoombas > worldInfo.goombaCount) {
-                break;
-            }
         }
         
         // Spawn any missing goombas at random positions.
@@ -1719,13 +1718,13 @@ public partial class GameManagerWorld : MonoBehaviour {
                         bool spawnEntity = false;
                         switch (index.type) {
                             case TILE_BRICK_SMALL:
-                            case TILE_BRICK_SMALL_ALT:
                                 bounce = true;
                                 break;
+                            case TILE_BRICK_SMALL_ALT:
                             case TILE_QUESTION:
                                 bounce = true;
-                                // Only the player gets items from question blocks. Other entities
-                                // just make the block bounce.
+                                // Only the player gets items from question blocks and alternate
+                                // bricks. Other entities just make the block bounce.
                                 spawnEntity = (e == player);
                                 break;
                         }  
@@ -2194,7 +2193,7 @@ public partial class GameManagerWorld : MonoBehaviour {
             Quaternion desired = Quaternion.Euler(0, 0, c);
             float speedDegreesPerSecond = 45;
             if (smooth) {
-                Quaternion.RotateTowards(absolute ? tr.rotation : tr.localRotation, desired, Time.fixedDeltaTime * speedDegreesPerSecond);
+                desired = Quaternion.RotateTowards(absolute ? tr.rotation : tr.localRotation, desired, Time.fixedDeltaTime * speedDegreesPerSecond);
             }
             if(absolute)
                 tr.rotation = desired;

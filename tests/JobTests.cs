@@ -17,6 +17,8 @@ public class JobTests : Scene {
         Assert.NotEmpty(goombas);
         Vector2[] start = goombas.Select(g => g.p).ToArray();
         Vector3 camera = Camera.main.transform.position;
+        // The camera turns from upright in the scene at 45 degrees a second, not at once.
+        Assert.True((Camera.main.transform.rotation * new Vector3(0, 1, 0)).y > Mathf.Cos(Mathf.Deg2Rad));
 
         Frames(60);
 
@@ -59,7 +61,7 @@ public class JobTests : Scene {
 
     [Fact]
     public void BumpingAQuestionBlockUsesItAndBringsSomethingOut() {
-        Standalone(3, play: true);
+        Standalone(7, play: true);
         Frames(30);
         TileIndex block = Tiles().First(t => t.type == 4);
         var player = Player();
@@ -85,6 +87,14 @@ public class JobTests : Scene {
         // The player fell back from under the block, not through it.
         Assert.True(Until(() => player.onGround, 60));
         Assert.Equal(block.y - 3, player.p.y);
+
+        // An alternate small brick gives an item too, and becomes a plain brick.
+        Input.SetAxis("Fire1", 0);
+        TileIndex alt = Tiles().First(t => t.type == 5);
+        Put(player, new Vector2(alt.x, alt.y - 3));
+        Frames(1);
+        Frames(30, "Fire1");
+        Assert.Equal(2, alt.type);
     }
 
     [Fact]
@@ -158,7 +168,8 @@ public class JobTests : Scene {
 
     [Fact]
     public void UniverseManagerCreatesLandsCountsAndTakesThePlayerBack() {
-        var info = Universe(3, 4);
+        var info = Universe(3, 3);
+        Assert.Equal(info.goombaCount, Goombas().Count);
         Assert.False(ship.gameObject.activeSelf);
         Frames(120);
         int coins = gmu.coins;
@@ -180,10 +191,10 @@ public class JobTests : Scene {
 
         // Kills were counted down on the WorldInfo: loading builds it again from its coordinates.
         gmw.LoadWorld(new GameObject().transform, info);
-        var again = gmw.CreateWorld(new GameObject().transform, 3, 4, GameManagerUniverse.World.Type.Desert);
+        var again = gmw.CreateWorld(new GameObject().transform, 3, 3, GameManagerUniverse.World.Type.Desert);
         Assert.Equal((info.seed, info.worldRadius, info.goombaCount, info.goombaScale, info.goombaTypeNormal, info.goombaNormalDecoration),
             (again.seed, again.worldRadius, again.goombaCount, again.goombaScale, again.goombaTypeNormal, again.goombaNormalDecoration));
-        Assert.Equal(0, gmw.CreateWorld(new GameObject().transform, 3, 4, GameManagerUniverse.World.Type.World_1_1).seed);
+        Assert.Equal(0, gmw.CreateWorld(new GameObject().transform, 3, 3, GameManagerUniverse.World.Type.World_1_1).seed);
     }
 
     [Fact]
