@@ -358,13 +358,13 @@ public partial class GameManagerWorld : MonoBehaviour {
             // Each sky shade is pulled up to 15% toward a random colour, so worlds with the same
             // palette still differ slightly.
             float strength = Random.Range(0f, 0.15f);
-            paletteSky[i] = (Color) UtilityDump.ARGBToColor(chosenPalette[i]);
+            paletteSky[i] = UtilityDump.ARGBToColor(chosenPalette[i]);
             paletteSky[i] = Color.Lerp(paletteSky[i], Random.ColorHSV(), strength);
         }
 
-        paletteCore = (Color)UtilityDump.ARGBToColor(chosenPalette[5]);
-        paletteDirt = (Color)UtilityDump.ARGBToColor(chosenPalette[6]);
-        paletteBrick = (Color)UtilityDump.ARGBToColor(chosenPalette[6]);
+        paletteCore = UtilityDump.ARGBToColor(chosenPalette[5]);
+        paletteDirt = UtilityDump.ARGBToColor(chosenPalette[6]);
+        paletteBrick = UtilityDump.ARGBToColor(chosenPalette[6]);
 
         float strength2 = Random.Range(0f, 0.15f);
         paletteCore = Color.Lerp(paletteCore, Random.ColorHSV(), strength2);
@@ -775,7 +775,7 @@ public partial class GameManagerWorld : MonoBehaviour {
         // An entity that already has a GameObject or collider keeps it. This lets a respawn reuse
         // the player without instantiating a second copy.
         if(e.go == null) {
-            e.go = (Transform) Object.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
+            e.go = Object.Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);
         }
 
         e.go.parent = worldRoot;
@@ -790,7 +790,7 @@ public partial class GameManagerWorld : MonoBehaviour {
 
         if (e.worldCollider == null) {
             BoxCollider2D prefabCollider = (e == player) ? entityCollider : goombaCollider;
-            e.worldCollider = (BoxCollider2D) Object.Instantiate(prefabCollider, e.p, Quaternion.identity);
+            e.worldCollider = Object.Instantiate(prefabCollider, e.p, Quaternion.identity);
             e.worldCollider.name = name + " (world)";
             e.worldCollider.transform.parent = worldCollidersRoot;
             e.worldCollider.GetComponent<EntityRef>().e = e;
@@ -924,7 +924,7 @@ public partial class GameManagerWorld : MonoBehaviour {
         }
 
         if(world.seed == 0) {
-            var toad = SpawnToad(toadSpawnPosition);
+            SpawnToad(toadSpawnPosition);
         }
 
         for (int x = 0; x < world.width; ++x) {
@@ -950,7 +950,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                 }
 
                 Transform prefab = PrefabFromTileType(tile).transform;
-                Transform tr = (Transform)Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+                Transform tr = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
                 tr.GetComponent<Tile>().TransformToUniverse(worldRadius, tx, ty, angle);
 
                 Color col;
@@ -1024,7 +1024,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                     }
                 }
 
-                BoxCollider2D entityCollider = (BoxCollider2D) Object.Instantiate(tileCollider, new Vector2(tx, ty), Quaternion.identity);
+                BoxCollider2D entityCollider = Object.Instantiate(tileCollider, new Vector2(tx, ty), Quaternion.identity);
                 entityCollider.transform.parent = worldRootActual;
 
                 entityCollider.transform.localScale = new Vector3(entityCollider.transform.localScale.x, sizeFactor, entityCollider.transform.localScale.z);
@@ -1038,7 +1038,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                 // -1. An entity crossing the seam before WrapX runs can still hit or land on the
                 // tile. Both copies point at the same tile and tile object.
                 if (tx == 0) {
-                    BoxCollider2D entityCollider2 = (BoxCollider2D) Object.Instantiate(tileCollider, new Vector2(world.width, ty), Quaternion.identity);
+                    BoxCollider2D entityCollider2 = Object.Instantiate(tileCollider, new Vector2(world.width, ty), Quaternion.identity);
                     entityCollider2.transform.parent = worldRootActual;
 
                     entityCollider2.transform.localScale = new Vector3(entityCollider.transform.localScale.x, entityCollider.transform.localScale.y, sizeFactor);
@@ -1049,7 +1049,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                     tileIndex.type = tile;
                 }
                 else if(tx == world.width - 1) {
-                    BoxCollider2D entityCollider2 = (BoxCollider2D) Object.Instantiate(tileCollider, new Vector2(-1, ty), Quaternion.identity);
+                    BoxCollider2D entityCollider2 = Object.Instantiate(tileCollider, new Vector2(-1, ty), Quaternion.identity);
                     entityCollider2.transform.parent = worldRootActual;
 
                     entityCollider2.transform.localScale = new Vector3(entityCollider.transform.localScale.x, entityCollider.transform.localScale.y, sizeFactor);
@@ -1227,7 +1227,7 @@ public partial class GameManagerWorld : MonoBehaviour {
         // Indexes past the end of the prefab array, such as set 4 in the upper groups, are skipped
         // silently.
         if (index >= 0 && index < BgPartPrefabs.Length) {
-            Transform e = (Transform) Object.Instantiate(BgPartPrefabs[index], new Vector3(0, 0, -11), Quaternion.identity);
+            Transform e = Object.Instantiate(BgPartPrefabs[index], new Vector3(0, 0, -11), Quaternion.identity);
             e.parent = bgRoot;
             e.name = "bg";
             TransformWorldToUniverse(position + new Vector2(0, -0.5f), e, true, false, false);
@@ -1712,7 +1712,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                     if (collision.normal.y < -0.1f && within) {
                         TileIndex index = GetTileIndexFromCollider(collision.collider);
                         // collisionPos is the cell just above the bumped tile, where enemies
-                        // standing on it would be.
+                        // standing on it would be and where its item comes out.
                         Vector2 collisionPos = new Vector2(index.x, index.y + 1);
                         bool bounce = false;
                         bool spawnEntity = false;
@@ -1743,8 +1743,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                                     continue;
                                 }
                                 else {
-                                    Vector2 toadPos = g.p;
-                                    Vector2 difference = toadPos - collisionPos;
+                                    Vector2 difference = g.p - collisionPos;
                                     // Anything standing on the bumped block, apart from coins and
                                     // the toad, is thrown away from its centre. Enemies die;
                                     // mushrooms are only knocked.
@@ -1761,10 +1760,9 @@ public partial class GameManagerWorld : MonoBehaviour {
 
                             if (spawnEntity) {
                                 float e2 = Random.value;
-                                Vector2 coinPos = new Vector2(index.x, index.y + 1);
                                 // 75% coin, 15% mushroom, 10% goomba.
                                 if (e2 < 0.75) {
-                                    var coin = SpawnDynamicCoin(coinPos);
+                                    var coin = SpawnDynamicCoin(collisionPos);
                                     coin.manualTriggerJump = true;
                                     // A coin popped from a block is killed at once with Pinged. It
                                     // plays its short jump and then disappears, and it is counted
@@ -1773,7 +1771,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                                     soundManager.Play(SoundManager.Sound.Coin);
                                 }
                                 else if (e2 < 0.9) {
-                                    var mushroom = SpawnMushroom(coinPos);
+                                    var mushroom = SpawnMushroom(collisionPos);
                                     mushroom.manualTriggerJump = true;
                                     soundManager.Play(SoundManager.Sound.GoombaSquish);
                                 }
@@ -1786,7 +1784,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                                         type = worldInfo.goombaTypeRare;
                                     }
 
-                                    var goomba = SpawnGoomba(coinPos, type);
+                                    var goomba = SpawnGoomba(collisionPos, type);
                                     goomba.manualTriggerJump = true;
                                     soundManager.Play(SoundManager.Sound.Jump);
                                 }
@@ -2164,12 +2162,11 @@ public partial class GameManagerWorld : MonoBehaviour {
 
     private void TransformToUniverse() {        
         float playerOffsetY = -0.5f;
-        float oy = 0;
         if (mode == Mode.Playing || mode == Mode.Dying) {
-            TransformWorldToUniverse(player.p + new Vector2(0, playerOffsetY + oy), player.go.transform, true);
+            TransformWorldToUniverse(player.p + new Vector2(0, playerOffsetY), player.go.transform, true);
         }
         foreach (var e in goombas) {
-            TransformWorldToUniverse(e.p + new Vector2(0, playerOffsetY + oy), e.go.transform, true);
+            TransformWorldToUniverse(e.p + new Vector2(0, playerOffsetY), e.go.transform, true);
         }
         if (mode == Mode.Playing || mode == Mode.Dying || StandaloneMode && !StandalonePlay) {
             TransformWorldToUniverse(cameraPosition, Camera.main.transform, true, !StandalonePlay, true);
