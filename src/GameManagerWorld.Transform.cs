@@ -6,13 +6,14 @@ public partial class GameManagerWorld {
 
     /// <summary>
     /// The inverse of TransformUniverseToWorld. Tile x turns clockwise from the planet's top, a
-    /// full turn every world.width tiles, and y is the height above the surface. r is relative to
-    /// worldRoot, and c is the z rotation in degrees that stands an object upright there.
+    /// full turn every world.width tiles, and y is the height above the surface. position is
+    /// relative to worldRoot, and rotation is the z rotation in degrees that stands an object
+    /// upright there.
     /// </summary>
-    private void TransformWorldToUniverse(Vector2 p, out Vector2 r, out float c) {
+    private void TransformWorldToUniverse(Vector2 p, out Vector2 position, out float rotation) {
         float angle = (2 * Mathf.PI) * p.x / world.width;
-        r = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle)) * (worldRadius + p.y);
-        c = -angle * Mathf.Rad2Deg;
+        position = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle)) * (worldRadius + p.y);
+        rotation = -angle * Mathf.Rad2Deg;
     }
 
     #endregion

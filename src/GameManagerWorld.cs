@@ -537,7 +537,7 @@ public partial class GameManagerWorld : MonoBehaviour {
     }
 
     public  int HashCoord(int x, int y) {
-        return new o<int, int>(x,y).GetHashCode();
+        return new Pair<int, int>(x,y).GetHashCode();
     }
 
     private float cycleWorldTimer;
@@ -867,8 +867,8 @@ public partial class GameManagerWorld : MonoBehaviour {
 
     private void CreateWorldGeometry() {
         worldCollidersRoot = new GameObject("WorldCollidersRoot").transform;
-        Transform worldRootActual = new GameObject("TilesRoot").transform;
-        worldRootActual.parent = worldCollidersRoot;
+        Transform tileCollidersRoot = new GameObject("TilesRoot").transform;
+        tileCollidersRoot.parent = worldCollidersRoot;
 
         planetCore = Object.Instantiate(planetMeshPrefab);
         planetCore.Create(worldRadius, world.width, paletteCore);
@@ -1024,11 +1024,11 @@ public partial class GameManagerWorld : MonoBehaviour {
                     }
                 }
 
-                BoxCollider2D entityCollider = Object.Instantiate(tileCollider, new Vector2(tx, ty), Quaternion.identity);
-                entityCollider.transform.parent = worldRootActual;
+                BoxCollider2D collider = Object.Instantiate(tileCollider, new Vector2(tx, ty), Quaternion.identity);
+                collider.transform.parent = tileCollidersRoot;
 
-                entityCollider.transform.localScale = new Vector3(entityCollider.transform.localScale.x, sizeFactor, entityCollider.transform.localScale.z);
-                TileIndex tileIndex = entityCollider.GetComponent<TileIndex>();
+                collider.transform.localScale = new Vector3(collider.transform.localScale.x, sizeFactor, collider.transform.localScale.z);
+                TileIndex tileIndex = collider.GetComponent<TileIndex>();
                 tileIndex.x = tx;
                 tileIndex.y = ty;
                 tileIndex.go = tr.gameObject;
@@ -1038,22 +1038,22 @@ public partial class GameManagerWorld : MonoBehaviour {
                 // -1. An entity crossing the seam before WrapX runs can still hit or land on the
                 // tile. Both copies point at the same tile and tile object.
                 if (tx == 0) {
-                    BoxCollider2D entityCollider2 = Object.Instantiate(tileCollider, new Vector2(world.width, ty), Quaternion.identity);
-                    entityCollider2.transform.parent = worldRootActual;
+                    BoxCollider2D collider2 = Object.Instantiate(tileCollider, new Vector2(world.width, ty), Quaternion.identity);
+                    collider2.transform.parent = tileCollidersRoot;
 
-                    entityCollider2.transform.localScale = new Vector3(entityCollider.transform.localScale.x, entityCollider.transform.localScale.y, sizeFactor);
-                    tileIndex = entityCollider2.GetComponent<TileIndex>();
+                    collider2.transform.localScale = new Vector3(collider.transform.localScale.x, collider.transform.localScale.y, sizeFactor);
+                    tileIndex = collider2.GetComponent<TileIndex>();
                     tileIndex.x = tx;
                     tileIndex.y = ty;
                     tileIndex.go = tr.gameObject;
                     tileIndex.type = tile;
                 }
                 else if(tx == world.width - 1) {
-                    BoxCollider2D entityCollider2 = Object.Instantiate(tileCollider, new Vector2(-1, ty), Quaternion.identity);
-                    entityCollider2.transform.parent = worldRootActual;
+                    BoxCollider2D collider2 = Object.Instantiate(tileCollider, new Vector2(-1, ty), Quaternion.identity);
+                    collider2.transform.parent = tileCollidersRoot;
 
-                    entityCollider2.transform.localScale = new Vector3(entityCollider.transform.localScale.x, entityCollider.transform.localScale.y, sizeFactor);
-                    tileIndex = entityCollider2.GetComponent<TileIndex>();
+                    collider2.transform.localScale = new Vector3(collider.transform.localScale.x, collider.transform.localScale.y, sizeFactor);
+                    tileIndex = collider2.GetComponent<TileIndex>();
                     tileIndex.x = tx;
                     tileIndex.y = ty;
                     tileIndex.go = tr.gameObject;
@@ -1759,9 +1759,9 @@ public partial class GameManagerWorld : MonoBehaviour {
                             }
 
                             if (spawnEntity) {
-                                float e2 = Random.value;
+                                float rolledValue = Random.value;
                                 // 75% coin, 15% mushroom, 10% goomba.
-                                if (e2 < 0.75) {
+                                if (rolledValue < 0.75) {
                                     var coin = SpawnDynamicCoin(collisionPos);
                                     coin.manualTriggerJump = true;
                                     // A coin popped from a block is killed at once with Pinged. It
@@ -1770,7 +1770,7 @@ public partial class GameManagerWorld : MonoBehaviour {
                                     KillEntity(coin, Reason.Pinged);
                                     soundManager.Play(SoundManager.Sound.Coin);
                                 }
-                                else if (e2 < 0.9) {
+                                else if (rolledValue < 0.9) {
                                     var mushroom = SpawnMushroom(collisionPos);
                                     mushroom.manualTriggerJump = true;
                                     soundManager.Play(SoundManager.Sound.GoombaSquish);
@@ -2173,11 +2173,11 @@ public partial class GameManagerWorld : MonoBehaviour {
         }
     }
 
-    private void TransformWorldToUniverse(Vector2 p, Transform tr, bool b, bool smooth = false, bool absolute = false) {
-        Vector2 r;
-        float c;
-        TransformWorldToUniverse(p, out r, out c);
-        Vector3 sphereCoord = new Vector3(r.x, r.y, tr.localPosition.z);
+    private void TransformWorldToUniverse(Vector2 p, Transform tr, bool rotate, bool smooth = false, bool absolute = false) {
+        Vector2 position;
+        float rotation;
+        TransformWorldToUniverse(p, out position, out rotation);
+        Vector3 sphereCoord = new Vector3(position.x, position.y, tr.localPosition.z);
         if(absolute) {
             // Absolute placement is for objects that are not children of worldRoot, such as the
             // camera and the ship. They are offset by worldRoot's world position.
@@ -2186,8 +2186,8 @@ public partial class GameManagerWorld : MonoBehaviour {
         else {
             tr.localPosition = sphereCoord;
         }
-        if (b) {
-            Quaternion desired = Quaternion.Euler(0, 0, c);
+        if (rotate) {
+            Quaternion desired = Quaternion.Euler(0, 0, rotation);
             float speedDegreesPerSecond = 45;
             if (smooth) {
                 desired = Quaternion.RotateTowards(absolute ? tr.rotation : tr.localRotation, desired, Time.fixedDeltaTime * speedDegreesPerSecond);

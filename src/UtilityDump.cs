@@ -12,11 +12,11 @@ public static class UtilityDump {
 /// A pair of values. Its hash combines both in order, so (x, y) and (y, x) differ, and it is the
 /// same on every run for values whose own hash is, such as ints.
 /// </summary>
-public class o<A, B> {
+public class Pair<A, B> {
     public A a;
     public B b;
 
-    public o(A a, B b) {
+    public Pair(A a, B b) {
         this.a = a;
         this.b = b;
     }
