@@ -3,7 +3,7 @@ using System.Linq;
 using Xunit;
 using EntityType = GameManagerWorld.EntityType;
 
-// One test for each job in the design.
+// One test for each thing the game does.
 public class JobTests : Scene {
 
     [Fact]

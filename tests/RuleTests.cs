@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Linq;
 using Xunit;
 
-// The rules that the jobs rest on.
+// The rules under the play: generation, walls, bumps, death and palettes.
 public class RuleTests : Scene {
 
     private static World Generate(int seed, int area) {
